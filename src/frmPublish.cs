@@ -64,7 +64,7 @@ namespace erp.Server
             xn.RemoveAll();
             //设置升级文件在web服务器上的路径
             webPath = xmlDoc.SelectSingleNode("update").Attributes["webpath"].Value.ToString();
-            absPath = Application.StartupPath + "\\filelist\\";
+            absPath = Path.GetFullPath(Application.StartupPath + "\\filelist\\");
             GetFile(absPath, xn, xmlDoc);
             //更新文档中的总文件数
             xmlDoc.SelectSingleNode("update").Attributes["count"].Value = filecount.ToString();
