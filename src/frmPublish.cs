@@ -63,7 +63,7 @@ namespace erp.Server
             //清空文件列表
             xn.RemoveAll();
             //设置升级文件在web服务器上的路径
-            webPath = xmlDoc.SelectSingleNode("update").Attributes["webpath"].Value.ToString();
+            webPath = xmlDoc.SelectSingleNode("update").Attributes["webpath"].Value;
             absPath = Path.GetFullPath(Application.StartupPath + "\\filelist\\");
             GetFile(absPath, xn, xmlDoc);
             //更新文档中的总文件数
